@@ -788,6 +788,11 @@ public partial class ArithmeticEvaluator {
 
 		public override unsafe void* ToPointer2()
 		{
+			// A null reference stands for address zero, as in WrapObject.
+			if (reference == null)
+			{
+				return null;
+			}
 			return Pointer.Unbox(reference);
 		}
 

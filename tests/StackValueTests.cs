@@ -103,6 +103,7 @@ public class StackValueTests {
 		pointer.SetValue(null);
 		Assert.Equal(0L, pointer.ToInt642());
 		Assert.False(pointer.ToBoolean());
+		Assert.True(pointer.ToPointer2() == null);
 	}
 
 	[Fact]
