@@ -679,12 +679,12 @@ public partial class ArithmeticEvaluator {
 		private static unsafe StackValue WrapObject(object value)
 		{
 			// value must be null or a boxed Pointer. Null maps to address zero.
-			IntPtr intPtr = ((value == null) ? IntPtr.Zero : ((IntPtr)Pointer.Unbox(value)));
+			IntPtr address = ((value == null) ? IntPtr.Zero : ((IntPtr)Pointer.Unbox(value)));
 			if (IntPtr.Size == 4)
 			{
-				return new Int32Value(intPtr.ToInt32());
+				return new Int32Value(address.ToInt32());
 			}
-			return new Int64Value(intPtr.ToInt64());
+			return new Int64Value(address.ToInt64());
 		}
 
 		public override Type GetClrType()
