@@ -115,7 +115,7 @@ public partial class ArithmeticEvaluator {
 		{
 			// Null is kept as null, not turned into an empty string, so ToBoolean keeps reporting
 			// false for it.
-			text = ((value == null) ? null : Convert.ToString(value));
+			text = value == null ? null : Convert.ToString(value);
 		}
 
 		public override bool ToBoolean()
@@ -679,7 +679,7 @@ public partial class ArithmeticEvaluator {
 		private static unsafe StackValue WrapObject(object value)
 		{
 			// value must be null or a boxed Pointer. Null maps to address zero.
-			IntPtr address = ((value == null) ? IntPtr.Zero : ((IntPtr)Pointer.Unbox(value)));
+			IntPtr address = value == null ? IntPtr.Zero : (IntPtr)Pointer.Unbox(value);
 			if (IntPtr.Size == 4)
 			{
 				return new Int32Value(address.ToInt32());
